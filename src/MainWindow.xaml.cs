@@ -502,6 +502,9 @@ namespace WpfApp9
                 saveFilePathsToIndexTxt(ref sPaths, txtboxSyntax.Text);
                 // Rebuilds the table from the index file just written.
                 Grid_Loaded(null, null);
+                // Hands the new columns on to the search dropdown.
+                dropdownboxSearch.Items.Clear();
+                DropdownboxSearch_Loaded(null, null);
                 MessageBox.Show("Scan Complete. Found " + sPaths.Length + " csv files");
             }
             else
