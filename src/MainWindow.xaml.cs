@@ -183,7 +183,8 @@ namespace WpfApp9
                     {
                         drTemp[i] = lsCsvStrings[j][i];
                     }
-                    drTemp[lsCsvStrings[j].Count()] = sCSVPath;
+                    // A short row, such as a blank line, still gets its path in the last column.
+                    drTemp[Math.Max(lsCsvStrings[j].Count(), dt.Columns.Count - 1)] = sCSVPath;
 
 
 
@@ -256,6 +257,12 @@ namespace WpfApp9
 
         private void Searchbtn_Click(object sender, RoutedEventArgs e)
         {
+            // With no CSV loaded the dropdown is empty and there is no column to search.
+            if (dropdownboxSearch.SelectedValue == null)
+            {
+                return;
+            }
+
             // A new view each time leaves g_dt.DefaultView unfiltered, and g_dt itself is never
             // changed.
             DataView dv = new DataView(g_dt);
