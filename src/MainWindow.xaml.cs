@@ -243,7 +243,7 @@ namespace WpfApp9
 
             }
 
-            gabenGrid.ItemsSource = g_dt.DefaultView; ;
+            gabenGrid.ItemsSource = g_dt.DefaultView;
         }
 
         private void CheckBox_Checked(object sender, RoutedEventArgs e)
