@@ -196,7 +196,7 @@ namespace WpfApp9
 
                 return lstDataRow;
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 MessageBox.Show("Fatal error. you most likley have CSV files with different amounts of columns. \n \n To fix this you could try \n -Finding the culprit csv file \n -Delete the database txt file, limit the csv to look for a standardized name and rescan the database");
                 // The error is shown and then rethrown, so the caller never gets a partial list.
@@ -209,7 +209,6 @@ namespace WpfApp9
         {
             List<string> lsPathsList = new List<string>();
 
-            string targetedName = "InterestingSections.csv";
             string[] paths = getPathsFromIndexTxt();
 
 
