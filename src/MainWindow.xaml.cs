@@ -169,8 +169,7 @@ namespace WpfApp9
                 {
                     // A plain split on commas, so a quoted field that contains a comma becomes two
                     // values.
-                    string[] sDummyStringList = lines[i].Split(',');
-                    lsCsvStrings.Add(sDummyStringList);
+                    lsCsvStrings.Add(lines[i].Split(','));
                 }
 
                 List<DataRow> lstDataRow = new List<DataRow>();
@@ -314,8 +313,7 @@ namespace WpfApp9
         public string[] getDataColumnsAsStringArray(ref DataTable dt)
         {
 
-            string[] result = dt.Columns.Cast<DataColumn>().Select(x => x.ColumnName).ToArray();
-            return result;
+            return dt.Columns.Cast<DataColumn>().Select(x => x.ColumnName).ToArray();
         }
 
         private void DropdownboxSearch_Loaded(object sender, RoutedEventArgs e)
